@@ -1,0 +1,64 @@
+using System;
+using System.Net;
+using jp.co.belnoria.ws;
+using jp.co.belnoria.ws.controller;
+using jp.co.belnoria.ios.device;
+using System.Security.Cryptography;
+using System.IO;
+using System.Linq;
+using System.Security.Principal;
+using Util;
+
+namespace jp.co.belnoria.impl.action
+{
+    [Module(Name = "ExportPCInventory")]
+    public class ExportPCInventory : HttpAction, IExportAction
+    {
+        private string _path;
+
+        void HttpAction.Proceed(RequestParser request, IPrincipal user, HttpListenerResponse response)
+        {
+            var factory = DeviceManagerFactory.newFactory("PCDevice");
+            var manager = factory.newManager();
+            manager.UpdateAll(false);
+
+            string temp = FileUtil.GetTempPath();
+            Directory.CreateDirectory(temp);
+
+            response.ContentType = "application/x-iosinspector-filename";
+
+            System.Text.StringBuilder sb = new System.Text.StringBuilder();
+
+            string header_file = Path.Combine(Util.Application.GetProgramDirectory(), "pcdata", "CSV_header.csv");
+            sb.AppendLine(System.IO.File.ReadAllText(header_file));
+            string xslfn = Path.Combine(Util.Application.GetProgramDirectory(), "pcdata", "CSV_Inventory.xslt");
+            foreach (var d in manager.List().OrderBy(n => n.UUID))
+            {
+                var s = d.OpenStream();
+                string line = Util.XML.XslTransformToString(s, xslfn, null);
+                sb.AppendLine(line);
+                s.Close();
+            }
+
+            _path = Path.Combine(temp, "exportlist.csv");
+            File.WriteAllText(_path, sb.ToString(), System.Text.Encoding.UTF8);
+
+            response.ContentEncoding = System.Text.Encoding.UTF8;
+
+            string output = "inventory.csv";
+            using (var ms = new System.IO.MemoryStream())
+            {
+                byte[] byte_stream = System.Text.Encoding.UTF8.GetBytes(output);
+                ms.Write(byte_stream, 0, byte_stream.Length);
+                ms.Position = 0;
+                ms.CopyTo(response.OutputStream);
+                ms.Close();
+            }
+        }
+
+        string IExportAction.FileName
+        {
+            get { return _path; }
+        }
+    }
+}
