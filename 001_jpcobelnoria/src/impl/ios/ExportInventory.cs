@@ -10,7 +10,6 @@ using Microsoft.Win32;
 using jp.co.belnoria.ws;
 using jp.co.belnoria.ws.controller;
 using jp.co.belnoria.ios.device;
-using jp.co.belnoria.ios.view.script;
 using Util;
 
 using jp.co.belnoria.ios.check;

@@ -20,7 +20,7 @@ namespace jp.co.belnoria.impl.ios
 
             var factory = MasterManagerFactory.newFactory();
             var manager = factory.newManager();
-            if (manager.Current == null) 
+            if (!manager.Current.Exists) 
             {
                 response.ContentType = "application/x-inspector-nomaster";
                 return; 

@@ -416,8 +416,8 @@ namespace jp.co.belnoria.ios.diff {
           string ss = string.Format("{0}", sibling);
           foreach (XPathNavigator s in (XPathNodeIterator)el.Evaluate(ss)) {
             var t = Tuple.Create(s.Name, s.Value, "", "");
-            // MasterComparer decides which sibling tuples count as duplicates; its rule is not
-            // shown here.
+            // MasterComparer counts a sibling tuple as a duplicate when a condition of the same
+            // element name is already in the list.
             if (!check.Contains(t, new MasterComparer())) {
               check.Add(t);
             }
