@@ -1,0 +1,76 @@
+using System;
+using System.IO;
+using System.IO.Compression;
+using System.Linq;
+using System.Text;
+using Xunit;
+
+namespace jp.co.belnoria.tests
+{
+  public class ExportTests
+  {
+    static string OS(string version)
+    {
+      return "<General><OSVersion>" + version + "</OSVersion></General>";
+    }
+
+    static string[] Lines(byte[] file)
+    {
+      return Encoding.UTF8.GetString(file).TrimStart('\uFEFF').Split(new[] { '\n' }, StringSplitOptions.RemoveEmptyEntries);
+    }
+
+    [Fact]
+    public void ExportAllZipsListMasterAndDiffs()
+    {
+      using (var app = new AppServer())
+      {
+        app.Device("a.xml", "Same", "u-a", OS("17.2"));
+        app.Device("b.xml", "Same", "u-b", OS("16.0"));
+        app.Post("MasterSave", "SelectedDevice", "u-a", "General/OSVersion:full", "Full");
+        string shown;
+        var zip = new ZipArchive(new MemoryStream(app.Export("ExportAll", out shown)), ZipArchiveMode.Read, false, Encoding.GetEncoding("Shift_JIS"));
+        Assert.Matches(@"^エクスポート_\d{8}_\d{6}\.zip$", shown);
+        var names = zip.Entries.Select(n => n.FullName).ToArray();
+        Assert.Equal(4, names.Length);
+        var stamp = shown.Substring("エクスポート".Length, 16);
+        Assert.Contains("Same" + stamp + ".csv", names);
+        Assert.Contains("Same(1)" + stamp + ".csv", names);
+        Assert.Contains("マスター設定" + stamp + ".csv", names);
+
+        var list = new StreamReader(zip.GetEntry("取得デバイス一覧" + stamp + ".csv").Open()).ReadToEnd();
+        Assert.Contains("デバイス数,2", list);
+        Assert.Contains("不一致デバイス数,1", list);
+        Assert.Contains(",○", list);
+        Assert.Contains(",×", list);
+        var master = new StreamReader(zip.GetEntry("マスター設定" + stamp + ".csv").Open()).ReadToEnd();
+        Assert.Contains("General/OSVersion,17.2,Full", master);
+        var diffs = names.Where(n => n.StartsWith("Same")).Select(n => new StreamReader(zip.GetEntry(n).Open()).ReadToEnd()).ToArray();
+        Assert.Contains(diffs, n => n.Contains("General/OSVersion,16.0,17.2,×"));
+        Assert.Contains(diffs, n => n.Contains("General/OSVersion,17.2,17.2,○"));
+      }
+    }
+
+    [Fact]
+    public void ExportInventoryOfSelectedDevicesInTimeOrder()
+    {
+      using (var app = new AppServer())
+      {
+        app.Device("old.xml", "Old", "u-old", OS("16.0"), DateTime.Now.AddHours(-1));
+        app.Device("new.xml", "New", "u-new", OS("17.2"));
+        app.Post("MasterSave", "SelectedDevice", "u-new", "General/OSVersion:full", "Full");
+        string shown;
+        var both = Lines(app.Export("ExportInventory", out shown, "SelectedDevice", "u-new;u-old"));
+        Assert.Matches(@"^インベントリ一覧_\d{8}_\d{6}\.csv$", shown);
+        Assert.Equal("デバイス名,取得日時,差異がある項目数,General/OSVersion", both[1]);
+        Assert.StartsWith("マスター設定 New,", both[2]);
+        Assert.Equal(5, both.Length);
+        Assert.StartsWith("Old,", both[3]);
+        Assert.EndsWith(",1,16.0", both[3]);
+        Assert.StartsWith("New,", both[4]);
+
+        Assert.Equal(4, Lines(app.Export("ExportInventory", out shown, "SelectedDevice", "u-old")).Length);
+        Assert.Equal(3, Lines(app.Export("ExportInventory", out shown)).Length);
+      }
+    }
+  }
+}
