@@ -69,14 +69,14 @@ namespace jp.co.belnoria.ws
         var headers = Encoding.UTF8.GetString(Latin1.GetBytes(part.Substring(0, head)));
         var data = part.Substring(head + 4);
         if (data.EndsWith("\r\n")) data = data.Substring(0, data.Length - 2);
-        if (Regex.IsMatch(headers, "filename=\"[^\"]+\""))
+        if (Regex.IsMatch(headers, "filename=\"?[^\";\r\n]"))
         {
           File = Path.GetTempFileName();
           System.IO.File.WriteAllBytes(File, Latin1.GetBytes(data));
         }
         else if (!headers.Contains("filename="))
         {
-          var name = Regex.Match(headers, "\\bname=\"([^\"]*)\"").Groups[1].Value;
+          var name = Regex.Match(headers, "\\bname=\"?([^\";\r\n]*)").Groups[1].Value;
           _pairs.Add(new KeyValuePair<string, string>(name, Encoding.UTF8.GetString(Latin1.GetBytes(data))));
         }
       }
