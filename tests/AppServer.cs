@@ -117,6 +117,12 @@ namespace jp.co.belnoria.tests
       System.IO.File.SetLastWriteTime(File("data/" + file), time ?? DateTime.Now);
     }
 
+    // A device's settings with just its OS version.
+    public static string OS(string version)
+    {
+      return "<General><OSVersion>" + version + "</OSVersion></General>";
+    }
+
     public static string Cell(string html, string header)
     {
       return Regex.Match(html, Regex.Escape(header) + "</th><td>([^<]*)</td>").Groups[1].Value;

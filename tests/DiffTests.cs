@@ -5,16 +5,11 @@ namespace jp.co.belnoria.tests
 {
   public class DiffTests
   {
-    static string OS(string version)
-    {
-      return "<General><OSVersion>" + version + "</OSVersion></General>";
-    }
-
     // Two devices, one that matches the master made from it, one that differs in its Full item.
     static void Collected(AppServer app)
     {
-      app.Device("good.xml", "Good", "u-good", OS("17.2"));
-      app.Device("bad.xml", "Bad", "u-bad", OS("16.0"));
+      app.Device("good.xml", "Good", "u-good", AppServer.OS("17.2"));
+      app.Device("bad.xml", "Bad", "u-bad", AppServer.OS("16.0"));
       app.Post("MasterSave", "SelectedDevice", "u-good", "General/OSVersion:full", "Full");
     }
 

@@ -9,11 +9,6 @@ namespace jp.co.belnoria.tests
 {
   public class ExportTests
   {
-    static string OS(string version)
-    {
-      return "<General><OSVersion>" + version + "</OSVersion></General>";
-    }
-
     static string[] Lines(byte[] file)
     {
       return Encoding.UTF8.GetString(file).TrimStart('\uFEFF').Split(new[] { '\n' }, StringSplitOptions.RemoveEmptyEntries);
@@ -24,8 +19,8 @@ namespace jp.co.belnoria.tests
     {
       using (var app = new AppServer())
       {
-        app.Device("a.xml", "Same", "u-a", OS("17.2"));
-        app.Device("b.xml", "Same", "u-b", OS("16.0"));
+        app.Device("a.xml", "Same", "u-a", AppServer.OS("17.2"));
+        app.Device("b.xml", "Same", "u-b", AppServer.OS("16.0"));
         app.Post("MasterSave", "SelectedDevice", "u-a", "General/OSVersion:full", "Full");
         string shown;
         var zip = new ZipArchive(new MemoryStream(app.Export("ExportAll", out shown)), ZipArchiveMode.Read, false, Encoding.GetEncoding("Shift_JIS"));
@@ -55,8 +50,8 @@ namespace jp.co.belnoria.tests
     {
       using (var app = new AppServer())
       {
-        app.Device("old.xml", "Old", "u-old", OS("16.0"), DateTime.Now.AddHours(-1));
-        app.Device("new.xml", "New", "u-new", OS("17.2"));
+        app.Device("old.xml", "Old", "u-old", AppServer.OS("16.0"), DateTime.Now.AddHours(-1));
+        app.Device("new.xml", "New", "u-new", AppServer.OS("17.2"));
         app.Post("MasterSave", "SelectedDevice", "u-new", "General/OSVersion:full", "Full");
         string shown;
         var both = Lines(app.Export("ExportInventory", out shown, "SelectedDevice", "u-new;u-old"));

@@ -1,13 +1,13 @@
 // Shared by the pages: posts an action, runs an export and shows what an action answered.
-function action(name, data) {
+function runAction(name, data) {
   return fetch('/Default/action/' + name, { method: 'POST', body: new URLSearchParams(data || {}) });
 }
 
 // Runs an export action, then downloads its file under the name that the action answered.
 function exportFile(name, data) {
-  action(name, data).then(function (r) {
-    return r.text().then(function (shown) {
-      if (r.headers.get('Content-Type') != 'application/x-iosinspector-filename') return report(r);
+  runAction(name, data).then(function (r) {
+    if ((r.headers.get('Content-Type') || '').indexOf('application/x-iosinspector-filename') != 0) return report(r);
+    r.text().then(function (shown) {
       location.href = '/Default/download?name=' + encodeURIComponent(shown);
     });
   });
@@ -26,7 +26,7 @@ function report(r) {
     if (r.headers.get(h) != null) text += '\n' + h + ': ' + r.headers.get(h);
   });
   r.text().then(function (body) {
-    alert(text + '\n' + body);
+    alert((text + '\n' + body).trim() || 'OK');
     location.reload();
   });
 }
