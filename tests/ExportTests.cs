@@ -38,10 +38,10 @@ namespace jp.co.belnoria.tests
         Assert.Contains(",○", list);
         Assert.Contains(",×", list);
         var master = new StreamReader(zip.GetEntry("マスター設定" + stamp + ".csv").Open()).ReadToEnd();
-        Assert.Contains("General/OSVersion,17.2,Full", master);
+        Assert.Contains("General/OSVersion,\"17.2\",Full,\"\",\"\",", master);
         var diffs = names.Where(n => n.StartsWith("Same")).Select(n => new StreamReader(zip.GetEntry(n).Open()).ReadToEnd()).ToArray();
-        Assert.Contains(diffs, n => n.Contains("General/OSVersion,16.0,17.2,×"));
-        Assert.Contains(diffs, n => n.Contains("General/OSVersion,17.2,17.2,○"));
+        Assert.Contains(diffs, n => n.Contains("General/OSVersion,\"16.0\",\"17.2\",×"));
+        Assert.Contains(diffs, n => n.Contains("General/OSVersion,\"17.2\",\"17.2\",○"));
       }
     }
 
@@ -60,11 +60,46 @@ namespace jp.co.belnoria.tests
         Assert.StartsWith("マスター設定 New,", both[2]);
         Assert.Equal(5, both.Length);
         Assert.StartsWith("Old,", both[3]);
-        Assert.EndsWith(",1,16.0", both[3]);
+        Assert.EndsWith(",1,\"16.0\"", both[3]);
         Assert.StartsWith("New,", both[4]);
 
         Assert.Equal(4, Lines(app.Export("ExportInventory", out shown, "SelectedDevice", "u-old")).Length);
         Assert.Equal(3, Lines(app.Export("ExportInventory", out shown)).Length);
+      }
+    }
+
+    [Fact]
+    public void ValuesWithCommasAndQuotesStayOneCell()
+    {
+      using (var app = new AppServer())
+      {
+        app.Device("a.xml", "A", "u-a", "<General><Model>iPad13,1</Model></General>");
+        app.Device("b.xml", "B", "u-b", "<General><Model>iPad13,2 \"Wi-Fi\"</Model></General>");
+        app.Post("MasterSave", "SelectedDevice", "u-a", "General/Model:full", "Full");
+        string shown;
+        var zip = new ZipArchive(new MemoryStream(app.Export("ExportAll", out shown)), ZipArchiveMode.Read, false, Encoding.GetEncoding("Shift_JIS"));
+        var files = zip.Entries.Select(n => new StreamReader(n.Open()).ReadToEnd()).ToArray();
+        Assert.Contains(files, n => n.Contains("\nGeneral/Model,\"iPad13,2 \"\"Wi-Fi\"\"\",\"iPad13,1\",×\n"));
+        Assert.Contains(files, n => n.Contains("\nGeneral/Model,\"iPad13,1\",Full,\"\",\"\",\n"));
+        var inventory = Lines(app.Export("ExportInventory", out shown, "SelectedDevice", "u-b"));
+        Assert.EndsWith(",\"iPad13,1\"", inventory[2]);
+        Assert.EndsWith(",1,\"iPad13,2 \"\"Wi-Fi\"\"\"", inventory[3]);
+      }
+    }
+
+    [Fact]
+    public void ExportsWorkBeforeAnyMaster()
+    {
+      using (var app = new AppServer())
+      {
+        app.Device("a.xml", "A", "u-a", AppServer.OS("17.2"));
+        string shown;
+        var zip = new ZipArchive(new MemoryStream(app.Export("ExportAll", out shown)), ZipArchiveMode.Read, false, Encoding.GetEncoding("Shift_JIS"));
+        Assert.Equal(2, zip.Entries.Count);
+        var diff = new StreamReader(zip.Entries.Single(n => n.FullName.StartsWith("A_")).Open()).ReadToEnd();
+        Assert.EndsWith("項目,デバイスの値,マスターの値,一致\n", diff);
+        var inventory = Lines(app.Export("ExportInventory", out shown, "SelectedDevice", "u-a"));
+        Assert.StartsWith("A,", inventory.Single());
       }
     }
   }

@@ -26,7 +26,8 @@ namespace Util
       {
         foreach (var arg in args)
         {
-          list.AddParam(arg.Key, "", arg.Value);
+          // A null argument is skipped: the xsl:param keeps its default.
+          if (arg.Value != null) list.AddParam(arg.Key, "", arg.Value);
         }
       }
       using (var writer = new StringWriter())

@@ -7,12 +7,16 @@
   <xsl:param name="devicename"/>
   <xsl:param name="created"/>
   <xsl:param name="count"/>
+  <!-- Left out while no master exists: then it stays an empty node-set, equal to no string. -->
+  <xsl:param name="mastername" select="/.."/>
 
   <xsl:template match="/">
     <xsl:value-of select="concat($devicename, ',', $created, ',', $count)"/>
-    <xsl:apply-templates select="document('../conf/master.xml')/Root/*[name() != 'MasterInfo']">
-      <xsl:with-param name="parent" select="/Root"/>
-    </xsl:apply-templates>
+    <xsl:if test="$mastername = string($mastername)">
+      <xsl:apply-templates select="document('../conf/master.xml')/Root/*[name() != 'MasterInfo']">
+        <xsl:with-param name="parent" select="/Root"/>
+      </xsl:apply-templates>
+    </xsl:if>
   </xsl:template>
 
   <xsl:template match="*">

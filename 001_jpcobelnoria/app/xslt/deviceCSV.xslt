@@ -1,6 +1,7 @@
 <?xml version="1.0" encoding="utf-8"?>
 <!-- One device's diff result (DiffManager.test) as CSV: item, device value, master value, match. -->
 <xsl:stylesheet version="1.0" xmlns:xsl="http://www.w3.org/1999/XSL/Transform">
+  <xsl:include href="path.xslt"/>
   <xsl:output method="text"/>
   <xsl:param name="outputdate"/>
   <xsl:param name="mastername"/>
@@ -18,16 +19,22 @@
     <xsl:value-of select="concat('差異がある項目数,', $count, '&#10;')"/>
     <xsl:text>項目,デバイスの値,マスターの値,一致&#10;</xsl:text>
     <xsl:for-each select="/Result/Item[@value]">
-      <xsl:value-of select="concat(@path, ',', @value, ',', @master, ',')"/>
-      <xsl:call-template name="match"/>
+      <xsl:value-of select="concat(@path, ',')"/>
+      <xsl:call-template name="cells"><xsl:with-param name="value" select="@value"/></xsl:call-template>
     </xsl:for-each>
     <xsl:for-each select="/Result/Item//*[@match]">
-      <xsl:value-of select="concat(ancestor::Item/@path, '/', name(), ',', normalize-space(.), ',', @master, ',')"/>
-      <xsl:call-template name="match"/>
+      <xsl:value-of select="concat(ancestor::Item/@path, '/', name(), ',')"/>
+      <xsl:call-template name="cells"><xsl:with-param name="value" select="normalize-space(.)"/></xsl:call-template>
     </xsl:for-each>
   </xsl:template>
 
-  <xsl:template name="match">
+  <!-- The device value, the master value and the match cells of a result. -->
+  <xsl:template name="cells">
+    <xsl:param name="value"/>
+    <xsl:call-template name="quote"><xsl:with-param name="text" select="$value"/></xsl:call-template>
+    <xsl:text>,</xsl:text>
+    <xsl:call-template name="quote"><xsl:with-param name="text" select="@master"/></xsl:call-template>
+    <xsl:text>,</xsl:text>
     <xsl:choose>
       <xsl:when test="@match = 'true'">○&#10;</xsl:when>
       <xsl:otherwise>×&#10;</xsl:otherwise>

@@ -18,7 +18,11 @@
       <xsl:call-template name="path"/>
       <xsl:text>,</xsl:text>
       <xsl:call-template name="value"/>
-      <xsl:value-of select="concat(',', @rule, ',', @compare, ',', @default, ',', @unique, '&#10;')"/>
+      <xsl:value-of select="concat(',', @rule, ',')"/>
+      <xsl:call-template name="quote"><xsl:with-param name="text" select="@compare"/></xsl:call-template>
+      <xsl:text>,</xsl:text>
+      <xsl:call-template name="quote"><xsl:with-param name="text" select="@default"/></xsl:call-template>
+      <xsl:value-of select="concat(',', @unique, '&#10;')"/>
     </xsl:for-each>
   </xsl:template>
 </xsl:stylesheet>
