@@ -123,14 +123,14 @@ namespace jp.co.belnoria.tests
         var inventory = Encoding.UTF8.GetString(app.Export("ExportPCInventory", out shown)).TrimStart('\uFEFF').Split('\n');
         Assert.Equal("inventory.csv", shown);
         Assert.Equal("シリアル番号,適用済み,", inventory[0]);
-        Assert.StartsWith("SN1,false,", inventory.First(n => n.StartsWith("SN")));
+        Assert.StartsWith("SN1,false,", inventory[1]);
         Assert.Contains("Wifi[SSID]=office", inventory.First(n => n.StartsWith("SN2")));
 
         var evidence = Encoding.UTF8.GetString(app.Export("ExportPCEvidence", out shown)).TrimStart('\uFEFF').Split('\n');
         Assert.Equal("設定結果.csv", shown);
         Assert.Equal("シリアル番号,適用済み,ComputerName,TimeZone,", evidence[0]);
-        Assert.StartsWith("SN1,未,", evidence[1]);
-        Assert.StartsWith("SN2,未,", evidence[2]);
+        Assert.Equal("SN1,未,PC-1,,", evidence[1]);
+        Assert.Equal("SN2,未,PC-2,,", evidence[2]);
       }
     }
   }
