@@ -14,6 +14,12 @@ namespace jp.co.belnoria.tests
       return Encoding.UTF8.GetString(file).TrimStart('\uFEFF').Split(new[] { '\n' }, StringSplitOptions.RemoveEmptyEntries);
     }
 
+    // An exported zip, its names in Shift_JIS.
+    static ZipArchive Zip(byte[] file)
+    {
+      return new ZipArchive(new MemoryStream(file), ZipArchiveMode.Read, false, Encoding.GetEncoding("Shift_JIS"));
+    }
+
     [Fact]
     public void ExportAllZipsListMasterAndDiffs()
     {
@@ -23,7 +29,7 @@ namespace jp.co.belnoria.tests
         app.Device("b.xml", "Same", "u-b", AppServer.OS("16.0"));
         app.Post("MasterSave", "SelectedDevice", "u-a", "General/OSVersion:full", "Full");
         string shown;
-        var zip = new ZipArchive(new MemoryStream(app.Export("ExportAll", out shown)), ZipArchiveMode.Read, false, Encoding.GetEncoding("Shift_JIS"));
+        var zip = Zip(app.Export("ExportAll", out shown));
         Assert.Matches(@"^エクスポート_\d{8}_\d{6}\.zip$", shown);
         var names = zip.Entries.Select(n => n.FullName).ToArray();
         Assert.Equal(4, names.Length);
@@ -77,7 +83,7 @@ namespace jp.co.belnoria.tests
         app.Device("b.xml", "B", "u-b", "<General><Model>iPad13,2 \"Wi-Fi\"</Model></General>");
         app.Post("MasterSave", "SelectedDevice", "u-a", "General/Model:full", "Full");
         string shown;
-        var zip = new ZipArchive(new MemoryStream(app.Export("ExportAll", out shown)), ZipArchiveMode.Read, false, Encoding.GetEncoding("Shift_JIS"));
+        var zip = Zip(app.Export("ExportAll", out shown));
         var files = zip.Entries.Select(n => new StreamReader(n.Open()).ReadToEnd()).ToArray();
         Assert.Contains(files, n => n.Contains("\nGeneral/Model,\"iPad13,2 \"\"Wi-Fi\"\"\",\"iPad13,1\",×\n"));
         Assert.Contains(files, n => n.Contains("\nGeneral/Model,\"iPad13,1\",Full,\"\",\"\",\n"));
@@ -94,7 +100,7 @@ namespace jp.co.belnoria.tests
       {
         app.Device("a.xml", "A", "u-a", AppServer.OS("17.2"));
         string shown;
-        var zip = new ZipArchive(new MemoryStream(app.Export("ExportAll", out shown)), ZipArchiveMode.Read, false, Encoding.GetEncoding("Shift_JIS"));
+        var zip = Zip(app.Export("ExportAll", out shown));
         Assert.Equal(2, zip.Entries.Count);
         var diff = new StreamReader(zip.Entries.Single(n => n.FullName.StartsWith("A_")).Open()).ReadToEnd();
         Assert.EndsWith("項目,デバイスの値,マスターの値,一致\n", diff);
