@@ -71,6 +71,8 @@ namespace jp.co.belnoria.tests
         Assert.Contains("<td>Good / ", html);
         Assert.Equal("1", AppServer.Cell(html, "差異がある項目数"));
         Assert.Equal("0", Differing(app, "u-good"));
+        // The page's link hands the selected device on as one query value.
+        Assert.Equal("SelectedDevice=a%26b", app.Tag("SelectedDevice", "?SelectedDevice=a%26b"));
       }
     }
 
@@ -92,6 +94,22 @@ namespace jp.co.belnoria.tests
         Assert.Equal("1", Differing(app, "u-lang"));
         // c is extra, b is short.
         Assert.Equal("2", Differing(app, "u-list"));
+      }
+    }
+
+    [Fact]
+    public void SiblingRuleWithMissingOrPathSibling()
+    {
+      using (var app = new AppServer())
+      {
+        const string master = "<Root><DeviceName>M</DeviceName><UUID>m</UUID><Wifi rule=\"MatchWithSibling2\"><E>{0}</E></Wifi></Root>";
+        app.Device("a.xml", "A", "u-a", "<Wifi><E><SSID>office</SSID><Name>n2</Name></E></Wifi>");
+        // No element is named by the sibling: the entry is judged by its ruled child alone.
+        app.Write("conf/master.xml", string.Format(master, "<SSID rule=\"Full\" sibling=\"Name2\">office</SSID>"));
+        Assert.Equal("0", Differing(app, "u-a"));
+        // The sibling is a path: the master entry of n1 is short.
+        app.Write("conf/master.xml", string.Format(master, "<SSID rule=\"Full\" sibling=\"./Name\">office</SSID><Name>n1</Name>"));
+        Assert.Equal("1", Differing(app, "u-a"));
       }
     }
 

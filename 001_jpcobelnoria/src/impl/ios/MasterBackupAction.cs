@@ -15,7 +15,7 @@ namespace jp.co.belnoria.impl.ios
         {
             var strName = "";
             var param = request.Parameter;
-            strName = param.First(n => n.Key == "name").Value;
+            strName = param.FirstOrDefault(n => n.Key == "name").Value;
             if (string.IsNullOrEmpty(strName)) { return; }
 
             var factory = MasterManagerFactory.newFactory();

@@ -656,9 +656,8 @@ namespace jp.co.belnoria.ios.diff {
                   }
                 }
               }
-              if(!match){
-                // Find returns null when key names nothing in the list, and reading Item2 then
-                // throws.
+              // Only a key that names a condition of the list adds that condition's value.
+              if(!match && m1.Exists((n)=>{return n.Item1 == key;})){
                 var value = m1.Find((n)=>{return n.Item1 == key;}).Item2;
                 var keyElement = new XElement(key, value);
                 keyElement.SetAttributeValue("master",value);
@@ -765,7 +764,8 @@ namespace jp.co.belnoria.ios.diff {
           sb.AppendFormat("{0} = {1}", rule.Item1, XPathLiteral(rule.Item2));
         }
       }
-      return sb.ToString();
+      // No sibling-less condition: every entry is selected, as an empty "and" is true.
+      return i > 0 ? sb.ToString() : "true()";
     }
 
     /// <summary>

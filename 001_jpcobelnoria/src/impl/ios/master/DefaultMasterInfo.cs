@@ -406,7 +406,7 @@ namespace jp.co.belnoria.impl.ios.master
             {
               if (!string.IsNullOrEmpty(propsarr[0]))
               {
-                navi.MoveToChild(propsarr[0], "");
+                if (!navi.MoveToChild(propsarr[0], "")) continue;
                 try
                 {
                   if (navi.Value == propsarr[1])

@@ -15,7 +15,7 @@ namespace jp.co.belnoria.impl.ios.view.tag
             RequestParser request = (RequestParser)obj;
             string strUUID = request.GetParameter("SelectedDevice");
             
-            var strResult = string.Format("SelectedDevice={0}", strUUID);
+            var strResult = string.Format("SelectedDevice={0}", HttpUtility.UrlEncode(strUUID));
             return strResult;
         }
     }
