@@ -24,28 +24,27 @@ namespace jp.co.belnoria.ios.diff {
       var outKey = masterNode.Name;
       outNavi.AppendChildElement("", outKey, "", null);
       outNavi.MoveToChild(outKey, "");
-      var list = new List<Tuple<string, string>>();
+      var masterList = new List<Tuple<string, string>>();
       // Each child becomes a (name, value) pair; Tuple equality compares both items, so two
       // children match only when name and value are both equal.
       foreach (XPathNavigator el in (XPathNodeIterator)masterNode.Evaluate("*")) {
-        var val = el.Value;
-        list.Add(TupleCreate(el.Name, el.Value, outKey));
+        masterList.Add(TupleCreate(el.Name, el.Value, outKey));
       }
 
       device.MoveNext();
       var deviceNode = device.Current;
       {
-        var list2 = new List<Tuple<string, string>>();
+        var deviceList = new List<Tuple<string, string>>();
         foreach (XPathNavigator el in (XPathNodeIterator)deviceNode.Evaluate("*")) {
-          list2.Add(TupleCreate(el.Name, el.Value, outKey));
+          deviceList.Add(TupleCreate(el.Name, el.Value, outKey));
         }
         // Union keeps the device pairs first, then master-only pairs, with duplicates removed; a
         // value repeated in one list is reported once.
-        var unions = list2.Union(list).ToList();
+        var unions = deviceList.Union(masterList).ToList();
         // Except also removes duplicates, so for a device list of (a, a, b) and a master list of
         // (a), oldOnly is just (b).
-        var oldOnly = list2.Except(list).ToList();
-        var newOnly = list.Except(list2).ToList();
+        var oldOnly = deviceList.Except(masterList).ToList();
+        var newOnly = masterList.Except(deviceList).ToList();
 
         //すべて
         foreach (var m in unions) {
@@ -91,29 +90,28 @@ namespace jp.co.belnoria.ios.diff {
       outNavi.AppendChildElement("", outKey, "", null);
       outNavi.MoveToChild(outKey, "");
 
-      var list = new List<Tuple<string, string>>();
+      var masterList = new List<Tuple<string, string>>();
       foreach (XPathNavigator el in (XPathNodeIterator)masterNode.Evaluate("*")) {
-        var val = el.Value;
-        list.Add(TupleCreate(el.Name, el.Value, outKey));
+        masterList.Add(TupleCreate(el.Name, el.Value, outKey));
       }
 
       device.MoveNext();
       var deviceNode = device.Current;
       {
-        var list2 = new List<Tuple<string, string>>();
+        var deviceList = new List<Tuple<string, string>>();
         foreach (XPathNavigator el in (XPathNodeIterator)deviceNode.Evaluate("*")) {
-          list2.Add(TupleCreate(el.Name, el.Value, outKey));
+          deviceList.Add(TupleCreate(el.Name, el.Value, outKey));
         }
 
         //配列の数比較（長い方に合わせて処理）
-        if (list2.Count >= list.Count) {
+        if (deviceList.Count >= masterList.Count) {
           int i = 0;
           // With a device list of 3 and a master list of 2, indexes 0 and 1 are compared and index
           // 2 goes to the next loop.
-          for (; i < list.Count; i++) {
-            var el = list2[i];
+          for (; i < masterList.Count; i++) {
+            var el = deviceList[i];
             var element = new XElement(el.Item1, el.Item2);
-            var master_el = list[i];
+            var master_el = masterList[i];
             if (el.Equals(master_el)) {
               element.SetAttributeValue("match", "true");//一致
             }
@@ -126,8 +124,8 @@ namespace jp.co.belnoria.ios.diff {
           }
           // These device-only trailing entries carry no master attribute, which is how they differ
           // from a mismatch.
-          for (; i < list2.Count; i++) {
-            var el = list2[i];
+          for (; i < deviceList.Count; i++) {
+            var el = deviceList[i];
             var element = new XElement(el.Item1, el.Item2);
             element.SetAttributeValue("match", "false");//その他
             element.SetAttributeValue("order", true);//順序あり
@@ -136,10 +134,10 @@ namespace jp.co.belnoria.ios.diff {
         }
         else {
           int i = 0;
-          for (; i < list2.Count; i++) {
-            var el = list2[i];
+          for (; i < deviceList.Count; i++) {
+            var el = deviceList[i];
             var element = new XElement(el.Item1, el.Item2);
-            var master_el = list[i];
+            var master_el = masterList[i];
             if (el.Equals(master_el)) {
               element.SetAttributeValue("match", "true");//一致
             }
@@ -152,8 +150,8 @@ namespace jp.co.belnoria.ios.diff {
           }
           // These master-only trailing entries are written with an empty value and the expected
           // value in the master attribute.
-          for (; i < list.Count; i++) {
-            var el = list[i];
+          for (; i < masterList.Count; i++) {
+            var el = masterList[i];
             var element = new XElement(el.Item1, "");
             element.SetAttributeValue("match", "false");//足りない
             element.SetAttributeValue("master", el.Item2);
@@ -180,39 +178,38 @@ namespace jp.co.belnoria.ios.diff {
       outNavi.AppendChildElement("", outKey, "", null);
       outNavi.MoveToChild(outKey, "");
 
-      var list = new List<Tuple<string, string>>();
+      var masterList = new List<Tuple<string, string>>();
       foreach (XPathNavigator el in (XPathNodeIterator)masterNode.Evaluate("*")) {
-        var val = el.Value;
-        list.Add(TupleCreate(el.Name, el.Value, outKey));
+        masterList.Add(TupleCreate(el.Name, el.Value, outKey));
       }
       //マスターが5の場合は無視
-      if (list.Exists(n => n.Item2 == "5")) {
-        list.Clear();
+      if (masterList.Exists(n => n.Item2 == "5")) {
+        masterList.Clear();
       }
 
       device.MoveNext();
       var deviceNode = device.Current;
       {
-        var list2 = new List<Tuple<string, string>>();
+        var deviceList = new List<Tuple<string, string>>();
         foreach (XPathNavigator el in (XPathNodeIterator)deviceNode.Evaluate("*")) {
-          list2.Add(TupleCreate(el.Name, el.Value, outKey));
+          deviceList.Add(TupleCreate(el.Name, el.Value, outKey));
         }
         // The same rule on the device side empties its list, so when both hold "5" the result is a
         // match with no children.
-        if (list2.Exists(n => n.Item2 == "5")) {
-          list2.Clear();
+        if (deviceList.Exists(n => n.Item2 == "5")) {
+          deviceList.Clear();
         }
 
         // Unlike the array checks, a single match attribute goes on the wrapper; children carry
         // only values and master values.
         bool match = true;
         //配列の数比較（長い方に合わせて処理）
-        if (list2.Count >= list.Count) {
+        if (deviceList.Count >= masterList.Count) {
           int i = 0;
-          for (; i < list.Count; i++) {
-            var el = list2[i];
+          for (; i < masterList.Count; i++) {
+            var el = deviceList[i];
             var element = new XElement(el.Item1, el.Item2);
-            var master_el = list[i];
+            var master_el = masterList[i];
 
             if (!el.Equals(master_el)) {
               //不一致
@@ -221,8 +218,8 @@ namespace jp.co.belnoria.ios.diff {
             element.SetAttributeValue("master", master_el.Item2);
             outNavi.AppendChild(element.CreateNavigator());
           }
-          for (; i < list2.Count; i++) {
-            var el = list2[i];
+          for (; i < deviceList.Count; i++) {
+            var el = deviceList[i];
             var element = new XElement(el.Item1, el.Item2);
             //その他
             match = false;
@@ -231,10 +228,10 @@ namespace jp.co.belnoria.ios.diff {
         }
         else {
           int i = 0;
-          for (; i < list2.Count; i++) {
-            var el = list2[i];
+          for (; i < deviceList.Count; i++) {
+            var el = deviceList[i];
             var element = new XElement(el.Item1, el.Item2);
-            var master_el = list[i];
+            var master_el = masterList[i];
             if (!el.Equals(master_el)) {
               //不一致
               match = false;
@@ -242,8 +239,8 @@ namespace jp.co.belnoria.ios.diff {
             element.SetAttributeValue("master", master_el.Item2);
             outNavi.AppendChild(element.CreateNavigator());
           }
-          for (; i < list.Count; i++) {
-            var el = list[i];
+          for (; i < masterList.Count; i++) {
+            var el = masterList[i];
             var element = new XElement(el.Item1, "");
             //足りない
             match = false;
@@ -304,14 +301,14 @@ namespace jp.co.belnoria.ios.diff {
             // text, so a master "Front" with compare "ab" matches a device value "abc".
             if (rule.StartsWith("Front") || rule.StartsWith("Rear")) {
               //前方一致/後方一致
-              var dicString = m.GetAttribute("compare", "");
-              matchElement.SetAttributeValue("master", dicString);
-              if (rule.StartsWith("Front") && e.Value.StartsWith(dicString)) {
+              var compare = m.GetAttribute("compare", "");
+              matchElement.SetAttributeValue("master", compare);
+              if (rule.StartsWith("Front") && e.Value.StartsWith(compare)) {
                 //team 前方一致
                 matchElement.SetAttributeValue("match", true);
                 matchElement.SetAttributeValue("part", "front");
               }
-              else if (rule.StartsWith("Rear") && e.Value.EndsWith(dicString)) {
+              else if (rule.StartsWith("Rear") && e.Value.EndsWith(compare)) {
                 //team 後方一致
                 matchElement.SetAttributeValue("match", true);
                 matchElement.SetAttributeValue("part", "rear");
@@ -365,8 +362,8 @@ namespace jp.co.belnoria.ios.diff {
             var rule = e.GetAttribute("rule", "");
 
             if (rule.StartsWith("Front") || rule.StartsWith("Rear")) {
-              var dicString = e.GetAttribute("compare", "");
-              matchElement.SetAttributeValue("master", dicString);
+              var compare = e.GetAttribute("compare", "");
+              matchElement.SetAttributeValue("master", compare);
             }
             else {
               matchElement.SetAttributeValue("master", e.Value);
@@ -409,12 +406,11 @@ namespace jp.co.belnoria.ios.diff {
             check.Add(Tuple.Create(child.Name, child.Value, sibling, rule));
           }
           else {
-            var dicString = child.GetAttribute("compare", "");
-            check.Add(Tuple.Create(child.Name, dicString, sibling, rule));
+            var compare = child.GetAttribute("compare", "");
+            check.Add(Tuple.Create(child.Name, compare, sibling, rule));
           }
           // The sibling attribute is used directly as an XPath relative to the master entry.
-          string ss = string.Format("{0}", sibling);
-          foreach (XPathNavigator s in (XPathNodeIterator)el.Evaluate(ss)) {
+          foreach (XPathNavigator s in (XPathNodeIterator)el.Evaluate(sibling)) {
             var t = Tuple.Create(s.Name, s.Value, "", "");
             // MasterComparer counts a sibling tuple as a duplicate when a condition of the same
             // element name is already in the list.
@@ -434,8 +430,8 @@ namespace jp.co.belnoria.ios.diff {
         foreach (XPathNavigator el in (XPathNodeIterator)deviceNode.Evaluate("*")) {
           var masterExist = true;
           for (var i = 0; i < matchLists.Count; i++) {
-            var m1 = matchLists[i];
-            var xpath = MakeXPathCondition(m1);
+            var conditions = matchLists[i];
+            var xpath = MakeXPathCondition(conditions);
             // A device entry is paired with the first remaining master condition list whose
             // combined XPath is true for it.
             if ((bool)el.Evaluate(xpath)) {
@@ -448,7 +444,7 @@ namespace jp.co.belnoria.ios.diff {
                 var oe = new XElement(e.Name, e.Value);
                 // Only ruled children get master and match attributes; plain siblings are copied
                 // unmarked.
-                var matched = m1.FirstOrDefault(n => n.Item1 == e.Name && !string.IsNullOrEmpty(n.Item3));//sibling属性がある場合のみを取り出す
+                var matched = conditions.FirstOrDefault(n => n.Item1 == e.Name && !string.IsNullOrEmpty(n.Item3));//sibling属性がある場合のみを取り出す
                 if (matched != null) {
                   oe.SetAttributeValue("master", matched.Item2);
                   oe.SetAttributeValue("match", "true");
@@ -482,10 +478,10 @@ namespace jp.co.belnoria.ios.diff {
         }
 
         //Masterにあるものの内、一致するものがなかったもの
-        foreach (var m1 in matchLists) {
+        foreach (var conditions in matchLists) {
           // A leftover list is reported as missing only if no device entry satisfies it, so a list
           // left over because an earlier entry took its device entry is dropped here.
-          var xpath = string.Format("*[{0}]", MakeXPathCondition(m1));
+          var xpath = string.Format("*[{0}]", MakeXPathCondition(conditions));
           XPathNodeIterator iterator = (XPathNodeIterator)deviceNode.Evaluate(xpath);
           if (iterator.Count == 0) {
             //該当ノードがなかったとき
@@ -500,7 +496,7 @@ namespace jp.co.belnoria.ios.diff {
             if (!string.IsNullOrEmpty(name)) {
               var outputElement = new XElement(name);
               outputElement.SetAttributeValue("order", "false");
-              foreach (var mt in m1) {
+              foreach (var mt in conditions) {
                 if (!string.IsNullOrEmpty(mt.Item3)) {
                   //Sibling属性付きのみを出力
                   var oe = new XElement(mt.Item1);
@@ -542,11 +538,10 @@ namespace jp.co.belnoria.ios.diff {
             check.Add(Tuple.Create(child.Name, child.Value, sibling, rule));
           }
           else {
-            var dicString = child.GetAttribute("compare", "");
-            check.Add(Tuple.Create(child.Name, dicString, sibling, rule));
+            var compare = child.GetAttribute("compare", "");
+            check.Add(Tuple.Create(child.Name, compare, sibling, rule));
           }
-          string ss = string.Format("{0}", sibling);
-          foreach (XPathNavigator s in (XPathNodeIterator)el.Evaluate(ss)) {
+          foreach (XPathNavigator s in (XPathNodeIterator)el.Evaluate(sibling)) {
             var t = Tuple.Create(s.Name, s.Value, "", "");
             if (!check.Contains(t, new MasterComparer())) {
               check.Add(t);
@@ -565,10 +560,10 @@ namespace jp.co.belnoria.ios.diff {
         foreach (XPathNavigator el in (XPathNodeIterator)deviceNode.Evaluate("*")) {
           var masterExist = true;
           for (var i = 0; i < matchLists.Count; i++) {
-            var m1 = matchLists[i];
+            var conditions = matchLists[i];
             // Only sibling-less conditions select the device entry here; the ruled children are
             // then judged one by one and may come out false.
-            var xpath = MakeXPathCondition2(m1);
+            var xpath = MakeXPathCondition2(conditions);
             if ((bool)el.Evaluate(xpath)) {
               masterExist = false;
               var outputElement = new XElement(el.Name);
@@ -577,7 +572,7 @@ namespace jp.co.belnoria.ios.diff {
               //一致する要素が見つかったら、一度出力に乗せて判定用リストから削除
               foreach (XPathNavigator e in (XPathNodeIterator)el.Evaluate("*")) {
                 var oe = new XElement(e.Name, e.Value);
-                var matched = m1.FirstOrDefault(n => n.Item1 == e.Name && !string.IsNullOrEmpty(n.Item3));//sibling属性がある場合のみを取り出す
+                var matched = conditions.FirstOrDefault(n => n.Item1 == e.Name && !string.IsNullOrEmpty(n.Item3));//sibling属性がある場合のみを取り出す
                 if (matched != null) {
                   oe.SetAttributeValue("master", matched.Item2);
                   if (matched.Item4.Contains("Front")) {
@@ -625,8 +620,8 @@ namespace jp.co.belnoria.ios.diff {
         }
 
         //Masterにあるものの内、一致するものがなかったもの
-        foreach (var m1 in matchLists) {
-          var xpath = string.Format("*[{0}]", MakeXPathCondition2(m1));
+        foreach (var conditions in matchLists) {
+          var xpath = string.Format("*[{0}]", MakeXPathCondition2(conditions));
           XPathNodeIterator iterator = (XPathNodeIterator)deviceNode.Evaluate(xpath);
           if (iterator.Count == 0) {
             //該当ノードがなかったとき
@@ -641,7 +636,7 @@ namespace jp.co.belnoria.ios.diff {
               outputElement.SetAttributeValue("order", "false");   
               var key = "";
               var match = false;
-              foreach (var mt in m1) {
+              foreach (var mt in conditions) {
                 if (!string.IsNullOrEmpty(mt.Item3)) {
                   //Sibling属性付きのみを出力
                   var oe = new XElement(mt.Item1);
@@ -657,8 +652,8 @@ namespace jp.co.belnoria.ios.diff {
                 }
               }
               // Only a key that names a condition of the list adds that condition's value.
-              if(!match && m1.Exists((n)=>{return n.Item1 == key;})){
-                var value = m1.Find((n)=>{return n.Item1 == key;}).Item2;
+              if(!match && conditions.Exists((n)=>{return n.Item1 == key;})){
+                var value = conditions.Find((n)=>{return n.Item1 == key;}).Item2;
                 var keyElement = new XElement(key, value);
                 keyElement.SetAttributeValue("master",value);
                 outputElement.Add(keyElement);                
@@ -721,15 +716,14 @@ namespace jp.co.belnoria.ios.diff {
     /// <summary>
     /// 子要素、兄弟要素の条件からのXPath式を作成
     /// </summary>
-    private static string MakeXPathCondition(List<Tuple<string, string, string, string>> m1) {
+    private static string MakeXPathCondition(List<Tuple<string, string, string, string>> conditions) {
       var i = 0;
       var sb = new StringBuilder();
-      foreach (var rule in m1) {
+      foreach (var rule in conditions) {
         if (i++ > 0) {
           sb.Append(" and ");
         }
 
-        var sibling = rule.Item3;
         var matchRule = rule.Item4;
 
         if (matchRule.StartsWith("Front")) {//前方の検査
@@ -751,10 +745,10 @@ namespace jp.co.belnoria.ios.diff {
     /// <summary>
     /// 子要素、兄弟要素の条件からのXPath式を作成(兄弟要素のみで条件判定)
     /// </summary>
-    private static string MakeXPathCondition2(List<Tuple<string, string, string, string>> m1) {
+    private static string MakeXPathCondition2(List<Tuple<string, string, string, string>> conditions) {
       var i = 0;
       var sb = new StringBuilder();
-      foreach (var rule in m1) {
+      foreach (var rule in conditions) {
         var sibling = rule.Item3;
         if (string.IsNullOrEmpty(sibling)) {
           //兄弟要素への参照を持たない場合のみを対象とする
