@@ -47,8 +47,8 @@ namespace jp.co.belnoria.impl.ios.master
       _exists = true;
       using (Stream st = DeviceIO.ReadFile(MasterPath))
       {
-        var dox = new XPathDocument(st);
-        XPathNavigator nav = dox.CreateNavigator();
+        var doc = new XPathDocument(st);
+        XPathNavigator nav = doc.CreateNavigator();
         nav.MoveToRoot();
         nav.MoveToChild("Root", "");
         nav.MoveToChild("MasterInfo", "");
@@ -57,13 +57,11 @@ namespace jp.co.belnoria.impl.ios.master
         nav.MoveToNext("UUID", "");
         _uuid = nav.Value;
         nav.MoveToNext("Created", "");
-        string sd = nav.Value;
-        DateTime.TryParse(sd, out _created);
+        DateTime.TryParse(nav.Value, out _created);
         nav.MoveToNext("Owner", "");
         _owner = nav.Value;
         nav.MoveToNext("Modified", "");
-        sd = nav.Value;
-        DateTime.TryParse(sd, out _modified);
+        DateTime.TryParse(nav.Value, out _modified);
         nav.MoveToNext("Author", "");
         _author = nav.Value;
         if (nav.MoveToNext("ProjectName", ""))
@@ -76,8 +74,7 @@ namespace jp.co.belnoria.impl.ios.master
         }
         if (nav.MoveToNext("BackupDate", ""))
         {
-          sd = nav.Value;
-          DateTime.TryParse(sd, out _backuped);
+          DateTime.TryParse(nav.Value, out _backuped);
         }
         else
         {
@@ -152,9 +149,9 @@ namespace jp.co.belnoria.impl.ios.master
         _uuid = device.UUID;
       }
 
-      XmlDocument hordoc = new XmlDocument();
-      hordoc.Load(@"conf\default.xml");
-      XPathNavigator horNav = hordoc.CreateNavigator();
+      XmlDocument defaultDoc = new XmlDocument();
+      defaultDoc.Load(@"conf\default.xml");
+      XPathNavigator defaultNav = defaultDoc.CreateNavigator();
 
       XmlDocument doc = new XmlDocument();
       doc.Load(masterfile);
@@ -171,20 +168,19 @@ namespace jp.co.belnoria.impl.ios.master
         nav.MoveToRoot();
         nav.MoveToChild("Root", "");
 
-        horNav.MoveToRoot();
-        horNav.MoveToChild("Root", "");
+        defaultNav.MoveToRoot();
+        defaultNav.MoveToChild("Root", "");
 
-        bool getdefault = NewMethod(horNav, path, false);
+        bool hasDefault = MoveToPath(defaultNav, path, false);
 
         if (keys2[path].ContainsKey("create"))
         {
-          string x = getdefault ? horNav.Value : "";
-          Create(nav, path, x);
+          Create(nav, path, hasDefault ? defaultNav.Value : "");
           nav.MoveToRoot();
           nav.MoveToChild("Root", "");
         }
 
-        bool exist = NewMethod(nav, path, false);
+        bool exist = MoveToPath(nav, path, false);
 
         if (exist)
         {
@@ -192,8 +188,7 @@ namespace jp.co.belnoria.impl.ios.master
           if (keys2[path].TryGetValue("full", out str))
           {
             SetAttribute(nav, "rule", str);
-            string vv = getdefault ? horNav.Value : "";
-            SetAttribute(nav, "default", vv);
+            SetAttribute(nav, "default", hasDefault ? defaultNav.Value : "");
           }
           else if (keys2[path].ContainsKey("part"))
           {
@@ -371,7 +366,7 @@ namespace jp.co.belnoria.impl.ios.master
       return true;
     }
 
-    static bool NewMethod(XPathNavigator navi, string key, bool getdefault)
+    static bool MoveToPath(XPathNavigator navi, string key, bool getdefault)
     {
       string[] ss = key.Split('/');
       bool find = true;
@@ -436,7 +431,7 @@ namespace jp.co.belnoria.impl.ios.master
 
     public bool backup(string projectName)
     {
-      if (!((IMasterInfo)this).Exists)
+      if (!_exists)
       {
         return false;
       }
@@ -477,8 +472,8 @@ namespace jp.co.belnoria.impl.ios.master
           stream.Close();
           doc.Save(tempfile);
 
-          var str = DeviceIO.FileHash(tempfile);
-          var bupfile = Path.Combine(directory, confPath, "backup", str + ".xml");
+          var hash = DeviceIO.FileHash(tempfile);
+          var bupfile = Path.Combine(directory, confPath, "backup", hash + ".xml");
           File.Move(tempfile, bupfile);
           return true;
         }
