@@ -25,11 +25,11 @@ namespace jp.co.belnoria.impl.ios
 
 
       var enablelist = false;
-      var defreq = request.Parameter;
-      if (defreq.Any(n => n.Key == "enablelist"))
+      var param = request.Parameter;
+      if (param.Any(n => n.Key == "enablelist"))
       {
-        var key = defreq.First(n => n.Key == "enablelist").Value;
-        bool.TryParse(key, out enablelist);
+        var value = param.First(n => n.Key == "enablelist").Value;
+        bool.TryParse(value, out enablelist);
       }
 
 

@@ -70,8 +70,8 @@ namespace jp.co.belnoria.impl.ios
         args.Add("mastername", master.Name);
         args.Add("modified", master.Modified.ToString("F"));
         args.Add("created", master.Created.ToString("F"));
-        var xx = XML.XslTransformToString(xmlpath, xslpath, args);
-        File.WriteAllText(tempdir + @"\マスター設定" + filedate + ".csv", xx, Encoding.UTF8);
+        var csv = XML.XslTransformToString(xmlpath, xslpath, args);
+        File.WriteAllText(tempdir + @"\マスター設定" + filedate + ".csv", csv, Encoding.UTF8);
       }
 
       UniqueChecker.Init();
@@ -91,7 +91,7 @@ namespace jp.co.belnoria.impl.ios
         args.Add("modified", master.Modified.ToString("F"));
         args.Add("created", dev.Registered.ToString("F"));
         args.Add("count", dev.UnMatchCount);
-        var xx = XML.XslTransformToString(ms, @".\xslt\deviceCSV.xslt", args);
+        var csv = XML.XslTransformToString(ms, @".\xslt\deviceCSV.xslt", args);
 
         strm.Close();
         ms.Close();
@@ -105,7 +105,7 @@ namespace jp.co.belnoria.impl.ios
             path = tempdir + @"\" + dev.Name + "(" + cnt + ")" + filedate + ".csv";
             cnt++;
           }
-          File.WriteAllText(path, xx, Encoding.UTF8);
+          File.WriteAllText(path, csv, Encoding.UTF8);
         }
       });
 
@@ -118,10 +118,10 @@ namespace jp.co.belnoria.impl.ios
       }
 
       response.ContentEncoding = Encoding.UTF8;
-      string filename2 = "エクスポート" + filedate + ".zip";
+      string filename = "エクスポート" + filedate + ".zip";
       using (var messageStream = new MemoryStream())
       {
-        byte[] outb = Encoding.UTF8.GetBytes(filename2);
+        byte[] outb = Encoding.UTF8.GetBytes(filename);
         messageStream.Write(outb, 0, outb.Length);
         messageStream.Position = 0;
         messageStream.CopyTo(response.OutputStream);

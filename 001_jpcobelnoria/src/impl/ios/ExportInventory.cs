@@ -78,15 +78,15 @@ namespace jp.co.belnoria.impl.ios
             Parallel.ForEach(devMgr.List().Where(n => targets.Contains(n.UUID)), dev =>
             {
                 var rIS = dev.OpenStream();
-                var dicXWhere = new Dictionary<string, object> { };
-                dicXWhere.Add("outputdate", dtNow.ToString("F"));
-                dicXWhere.Add("mastername", masterNow.Name);
-                dicXWhere.Add("devicename", dev.Name);
-                dicXWhere.Add("modified", masterNow.Modified.ToString("F"));
-                dicXWhere.Add("created", dev.Registered.ToString("F"));
-                dicXWhere.Add("count", dev.UnMatchCount);
+                var dicDevice = new Dictionary<string, object> { };
+                dicDevice.Add("outputdate", dtNow.ToString("F"));
+                dicDevice.Add("mastername", masterNow.Name);
+                dicDevice.Add("devicename", dev.Name);
+                dicDevice.Add("modified", masterNow.Modified.ToString("F"));
+                dicDevice.Add("created", dev.Registered.ToString("F"));
+                dicDevice.Add("count", dev.UnMatchCount);
 
-                var strCsv = Util.XML.XslTransformToString(rIS, @".\xslt\CSV_Inventory.xslt", dicXWhere);
+                var strCsv = Util.XML.XslTransformToString(rIS, @".\xslt\CSV_Inventory.xslt", dicDevice);
                 var csvTuple = new Tuple<DateTime, string>(dev.Registered, strCsv);
                 lock (syncObject)
                 {

@@ -15,14 +15,14 @@ namespace jp.co.belnoria.impl.ios
     void HttpAction.Proceed(RequestParser request, IPrincipal user, HttpListenerResponse response)
     {
       
-      string logdate="";
+      string status="";
       try{
-        logdate = File.ReadAllText("./status.xml");
+        status = File.ReadAllText("./status.xml");
       } catch{
       }
       response.ContentType = "application/xml";
       var messageStream = new MemoryStream();
-      byte[] outb = Encoding.UTF8.GetBytes(logdate.ToString());
+      byte[] outb = Encoding.UTF8.GetBytes(status);
       messageStream.Write(outb, 0, outb.Length);
       messageStream.Position = 0;
       messageStream.CopyTo(response.OutputStream);

@@ -14,12 +14,12 @@ namespace jp.co.belnoria.impl.ios
     {
       var directory = Application.GetProgramDirectory();
       var targetPath = Path.Combine(directory, "iOSInspector.exe");
-      var path = new System.Diagnostics.ProcessStartInfo();
-      path.FileName = targetPath;
-      path.WorkingDirectory = directory;
-      path.UseShellExecute = false;
-      path.CreateNoWindow = true;
-      System.Diagnostics.Process.Start(path);
+      var startInfo = new System.Diagnostics.ProcessStartInfo();
+      startInfo.FileName = targetPath;
+      startInfo.WorkingDirectory = directory;
+      startInfo.UseShellExecute = false;
+      startInfo.CreateNoWindow = true;
+      System.Diagnostics.Process.Start(startInfo);
 
     }
   }

@@ -15,9 +15,9 @@ namespace jp.co.belnoria.impl.ios.view.tag
       IDeviceManager manager = factory.newManager();
       manager.UpdateAll();
       RequestParser hreq = (RequestParser)obj;
-      string str = hreq.GetParameter("SelectedDevice");
-      var ss = string.IsNullOrEmpty(str)?new string[]{}:str.Split(';');
-      int devs = ss.Count(n => !string.IsNullOrEmpty(n));
+      string devices = hreq.GetParameter("SelectedDevice");
+      var targets = string.IsNullOrEmpty(devices)?new string[]{}:devices.Split(';');
+      int devs = targets.Count(n => !string.IsNullOrEmpty(n));
       if (devs > 0)
       {
         return string.Format("{0}&nbsp;/&nbsp;{1}",devs,manager.CountDevice().ToString("#,0"));

@@ -18,10 +18,10 @@ namespace jp.co.belnoria.impl.ios.view.tag
       IDeviceManager manager = factory.newManager();
       manager.UpdateAll();
       RequestParser hreq =(RequestParser)obj;
-      string ttt = hreq.GetParameter("ExistMaster");
+      string existMaster = hreq.GetParameter("ExistMaster");
       StringBuilder strbuild = new StringBuilder();
       bool enableMaster;
-      if (!string.IsNullOrEmpty(ttt) && bool.TryParse(ttt, out enableMaster))
+      if (!string.IsNullOrEmpty(existMaster) && bool.TryParse(existMaster, out enableMaster))
       {
         if (enableMaster)
         {
@@ -33,13 +33,12 @@ namespace jp.co.belnoria.impl.ios.view.tag
           <td class=""t_line01 no_img""></td>
           <td class=""t_line01 no_img""></td>
         </tr>");
-          strbuild.AppendFormat("<input type=\"hidden\" name=\"ExistMaster\" value=\"{0}\" />", ttt);
+          strbuild.AppendFormat("<input type=\"hidden\" name=\"ExistMaster\" value=\"{0}\" />", existMaster);
         }
       }
       foreach (IDeviceInfo dev in manager.List().OrderByDescending(n=>n.Registered))
       {
-        var strr = XML.XslTransformToString(dev.OpenStream(), @".\xslt\deviceselector.xslt", null);
-        strbuild.Append(strr);
+        strbuild.Append(XML.XslTransformToString(dev.OpenStream(), @".\xslt\deviceselector.xslt", null));
       }
 
       return strbuild.ToString();
