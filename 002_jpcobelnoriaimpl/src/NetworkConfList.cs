@@ -70,7 +70,7 @@ namespace jp.co.belnoria.impl
         /// <summary>
         /// Writes the key's settings as dst/key/network.xml.
         /// </summary>
-        public void Save2(string key, string dst)
+        public void Save(string key, string dst)
         {
             PCList.WritePC(Path.Combine(dst, key, "network.xml"), "", _header, _rows.First(n => n[0] == key), _methods, 1);
         }

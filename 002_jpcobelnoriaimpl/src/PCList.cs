@@ -105,7 +105,7 @@ namespace jp.co.belnoria.impl
         /// <summary>
         /// One file per PC, named by the SHA1 of its serial, in the client's data folder.
         /// </summary>
-        public void Save2()
+        public void SavePCs()
         {
             var sha1 = SHA1.Create();
             foreach (var row in _rows)
@@ -118,7 +118,7 @@ namespace jp.co.belnoria.impl
         /// <summary>
         /// The common list as common.xml in the client's data folder.
         /// </summary>
-        public void Save3()
+        public void SaveCommon()
         {
             WritePC(Path.Combine(ClientData(), "common.xml"), "", _header, _rows.FirstOrDefault() ?? new string[0], _methods, 0);
         }

@@ -24,11 +24,11 @@ namespace jp.co.belnoria.impl.action
                 {
                     if (pclist.Common)
                     {
-                        pclist.Save3();
+                        pclist.SaveCommon();
                     }
                     else
                     {
-                        pclist.Save2();
+                        pclist.SavePCs();
                     }
                     File.Delete(simplelist);
                     response.ContentType = "application/x-pclist-import-complete";

@@ -13,8 +13,8 @@ namespace jp.co.belnoria.impl.action
     {
         void HttpAction.Proceed(RequestParser request, IPrincipal user, HttpListenerResponse response)
         {
-            string uuid = request.GetParameter("dst");
-            if (string.IsNullOrEmpty(uuid))
+            string dst = request.GetParameter("dst");
+            if (string.IsNullOrEmpty(dst))
             {
                 response.ContentType = "application/x-setup-null-error";
                 return;
@@ -29,13 +29,13 @@ namespace jp.co.belnoria.impl.action
 
             try
             {
-                if (string.IsNullOrEmpty(uuid) == false)
+                if (string.IsNullOrEmpty(dst) == false)
                 {
                     networkconflist.ReadItemFile();
 
                     foreach (string key in networkconflist.Keys)
                     {
-                        string dentpath = System.IO.Path.Combine(uuid, key);
+                        string dentpath = System.IO.Path.Combine(dst, key);
 
                         if (!Directory.Exists(dentpath))
                         {
@@ -45,7 +45,7 @@ namespace jp.co.belnoria.impl.action
                         //ファイルをコピーする。
                         FileUtil.CopyDirectory(Path.Combine(Util.Application.GetProgramDirectory(), "pcdata", "client"), dentpath);
 
-                        networkconflist.Save2(key, uuid);
+                        networkconflist.Save(key, dst);
                     }
                 }
 
