@@ -71,15 +71,14 @@ namespace jp.co.belnoria.impl
                 return null;
             }
 
-            return section.OfType<XmlAttribute>().Select(n => n.InnerText.ToString()).ToArray();
+            return section.OfType<XmlAttribute>().Select(n => n.InnerText).ToArray();
         }
 
         public bool Validate(string methodparam, string input)
         {
-            string param = methodparam;
-            if ((param.Contains('[')) && (param.Contains(']')))
+            if ((methodparam.Contains('[')) && (methodparam.Contains(']')))
             {
-                string[] items = param.Split(new char[] { '[', ']' });
+                string[] items = methodparam.Split(new char[] { '[', ']' });
                 if (items.Count() > 1)
                 {
                     return Validate(items[0], items[1], input);

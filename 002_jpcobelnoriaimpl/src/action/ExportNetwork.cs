@@ -43,22 +43,22 @@ namespace jp.co.belnoria.impl.action
 
             System.Collections.Generic.List<string> splist = new System.Collections.Generic.List<string>();
 
-            foreach (var l in lines)
+            foreach (var line in lines)
             {
-                if (!string.IsNullOrEmpty(l))
+                if (!string.IsNullOrEmpty(line))
                 {
                     string title;
                     string name;
-                    if (l.Contains(";"))
+                    if (line.Contains(";"))
                     {
-                        var parse = l.Split(';');
+                        var parse = line.Split(';');
                         title = parse[0];
                         name = parse[1];
                     }
                     else
                     {
-                        title = l;
-                        name = l;
+                        title = line;
+                        name = line;
                     }
 
                     var valuenames = methods.GetValueNames(name);
@@ -71,18 +71,15 @@ namespace jp.co.belnoria.impl.action
                     {
                         sb.AppendFormat("{0},", name);
 
-                        string n = string.Format("{0}[{1}]", title, valuenames[0]);
-                        splist.Add(n);
+                        splist.Add(string.Format("{0}[{1}]", title, valuenames[0]));
                     }
                     else
                     {
                         foreach (var valuename in valuenames)
                         {
-                            string k = string.Format("{0}[{1}],", name, valuename);
-                            sb.AppendFormat(k);
+                            sb.AppendFormat("{0}[{1}],", name, valuename);
 
-                            string n = string.Format("{0}[{1}]", title, valuename);
-                            splist.Add(n);
+                            splist.Add(string.Format("{0}[{1}]", title, valuename));
                         }
                     }
                 }

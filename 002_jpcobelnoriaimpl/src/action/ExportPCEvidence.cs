@@ -40,22 +40,22 @@ namespace jp.co.belnoria.impl.action
             }
 
             sb.Append(header[0]);
-            foreach (var i in targetitems)
+            foreach (var item in targetitems)
             {
-                if (!string.IsNullOrEmpty(i))
+                if (!string.IsNullOrEmpty(item))
                 {
                     string title;
                     string name;
-                    if (i.Contains(";"))
+                    if (item.Contains(";"))
                     {
-                        var parse = i.Split(';');
+                        var parse = item.Split(';');
                         title = parse[0];
                         name = parse[1];
                     }
                     else
                     {
-                        title = i;
-                        name = i;
+                        title = item;
+                        name = item;
                     }
                     sb.Append(name);
                 }
